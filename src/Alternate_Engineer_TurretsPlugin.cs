@@ -30,6 +30,9 @@ namespace Alternate_Engineer_Turrets
 
         private static AssetBundle assetBundle;
 
+        // The bodies' skins as the game gave them, kept before this plug-in appends any.
+        private static SkinDef[][] stockSkins;
+
 
         private void Start()
         {
@@ -109,6 +112,7 @@ namespace Alternate_Engineer_Turrets
             // later SkinDef instances behave normally.
             MethodInfo awakeRoR = typeof(SkinDef).GetMethod("Awake", BindingFlags.NonPublic | BindingFlags.Instance);
             HookEndpointManager.Add(awakeRoR, (Action<Action<SkinDef>, SkinDef>)Nothing);
+            stockSkins = (SkinDef[][])BodyCatalog.skins.Clone();
 
             //EngiTurretBody skins
             AddEngiTurretBodyFemengisentryMG82Skin();
@@ -164,8 +168,8 @@ namespace Alternate_Engineer_Turrets
                 TryCatchThrow("Base Skins", delegate
                 {
                     // Index 0 is taken as the body's first stock skin and used as the base. The
-                    // sibling variants built on it always use index 1, so each body needs at least
-                    // two existing skins, or this step throws.
+                    // sibling variants use stock skin 1, so each body needs at least two stock
+                    // skins, or their Base Skins step throws.
                     skin.baseSkins = new SkinDef[]
                     {
                         skinController.skins[0]
@@ -245,13 +249,13 @@ namespace Alternate_Engineer_Turrets
                 skin.rootObject = obj;
                 TryCatchThrow("Base Skins", delegate
                 {
-                    // Index 1 is the base for the variant variants, in contrast to index 0 for the
-                    // plain turret skin. Because these run after the plain skin was appended,
-                    // indices 0 and 1 still refer to the stock skins, as appending only adds at
-                    // the end.
+                    // Stock skin 1 is the base for the variant skins, in contrast to index 0 for the
+                    // plain turret skin. It is read from the stock skins kept before any skin was
+                    // appended: on a body with a single stock skin, index 1 of the controller's
+                    // array would be the plain skin appended just before.
                     skin.baseSkins = new SkinDef[]
                     {
-                        skinController.skins[1]
+                        stockSkins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)][1]
                     };
                 });
                 TryCatchThrow("Unlockable Name", delegate
@@ -387,7 +391,7 @@ namespace Alternate_Engineer_Turrets
                 {
                     skin.baseSkins = new SkinDef[]
                     {
-                        skinController.skins[1]
+                        stockSkins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)][1]
                     };
                 });
                 TryCatchThrow("Unlockable Name", delegate
@@ -523,7 +527,7 @@ namespace Alternate_Engineer_Turrets
                 {
                     skin.baseSkins = new SkinDef[]
                     {
-                        skinController.skins[1]
+                        stockSkins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)][1]
                     };
                 });
                 TryCatchThrow("Unlockable Name", delegate
@@ -659,7 +663,7 @@ namespace Alternate_Engineer_Turrets
                 {
                     skin.baseSkins = new SkinDef[]
                     {
-                        skinController.skins[1]
+                        stockSkins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)][1]
                     };
                 });
                 TryCatchThrow("Unlockable Name", delegate
@@ -875,7 +879,7 @@ namespace Alternate_Engineer_Turrets
                 {
                     skin.baseSkins = new SkinDef[]
                     {
-                        skinController.skins[1]
+                        stockSkins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)][1]
                     };
                 });
                 TryCatchThrow("Unlockable Name", delegate
@@ -969,7 +973,7 @@ namespace Alternate_Engineer_Turrets
                 {
                     skin.baseSkins = new SkinDef[]
                     {
-                        skinController.skins[1]
+                        stockSkins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)][1]
                     };
                 });
                 TryCatchThrow("Unlockable Name", delegate
