@@ -81,8 +81,9 @@ namespace BepInEx.Configuration
                     return entry;
                 }
             }
+            string defaultText = Convert.ToString(defaultValue, CultureInfo.InvariantCulture);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.AppendAllText(path, $"[{section}]\n\n## {description}\n# Setting type: {typeof(T).Name}\n# Default value: {Convert.ToString(defaultValue, CultureInfo.InvariantCulture)}\n{key} = {Convert.ToString(defaultValue, CultureInfo.InvariantCulture)}\n\n");
+            File.AppendAllText(path, $"[{section}]\n\n## {description}\n# Setting type: {typeof(T).Name}\n# Default value: {defaultText}\n{key} = {defaultText}\n\n");
             return entry;
         }
     }

@@ -37,8 +37,9 @@ namespace Alternate_Engineer_Turrets.Tests
             int stockSkinsAtStart = 0;
             Game.Run(bodies =>
             {
-                Assert.Contains("[Choose Turret Set]", File.ReadAllText(ConfigPath));
-                Assert.Contains("Select the weapon set the turrets will use = 1", File.ReadAllText(ConfigPath));
+                string config = File.ReadAllText(ConfigPath);
+                Assert.Contains("[Choose Turret Set]", config);
+                Assert.Contains("Select the weapon set the turrets will use = 1", config);
                 stockSkinsAtStart = SkinController(bodies[1]).skins.Length;
             });
             Assert.Equal(2, stockSkinsAtStart);
