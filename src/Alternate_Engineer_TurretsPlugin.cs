@@ -42,9 +42,9 @@ namespace Alternate_Engineer_Turrets
             Instance = this;
 
             // Load asset bundle
-            using Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Alternate_Engineer_Turrets.alriviaalternate_engineer_turrets");
-            // The bundle is loaded from an embedded resource, and the stream is disposed when
-            // Start ends. Every LoadAsset call below reads from this bundle.
+            Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Alternate_Engineer_Turrets.alriviaalternate_engineer_turrets");
+            // The bundle is loaded from an embedded resource, and reads its assets from the stream,
+            // so the stream stays open after Start ends. Every LoadAsset call below reads from this bundle.
             assetBundle = AssetBundle.LoadFromStream(manifestResourceStream);
 
             //init catalog and hooks

@@ -161,15 +161,15 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
-        private HashSet<string> assetNames;
+        private Stream stream;
 
         /// <summary>
-        /// Reads a placeholder bundle: the names of its assets, one a line. The stream stays open.
+        /// Opens a placeholder bundle: the names of its assets, one a line. As in Unity, the assets are read
+        /// from the stream when they are loaded, so the stream must stay open as long as the bundle is used.
         /// </summary>
         public static AssetBundle LoadFromStream(Stream stream)
         {
-            string text = new StreamReader(stream).ReadToEnd();
-            return new AssetBundle { assetNames = new HashSet<string>(text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries)) };
+            return new AssetBundle { stream = stream };
         }
 
         /// <summary>
@@ -177,7 +177,9 @@ namespace UnityEngine
         /// </summary>
         public T LoadAsset<T>(string name) where T : Object, new()
         {
-            return assetNames.Contains(name) ? Blank<T>(name) : null;
+            stream.Position = 0;
+            string text = new StreamReader(stream, System.Text.Encoding.UTF8, false, 1024, true).ReadToEnd();
+            return text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries).Contains(name) ? Blank<T>(name) : null;
         }
     }
 
