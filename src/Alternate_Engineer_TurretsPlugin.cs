@@ -161,7 +161,7 @@ namespace Alternate_Engineer_Turrets
                 TryCatchThrow("Icon", delegate
                 {
                     skin.icon = assetBundle.LoadAsset<Sprite>("Assets\\SkinMods\\Alternate_Engineer_Turrets\\Icons\\femengisentryMG82Icon.png");
-            });
+                });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYMG82_NAME";
                 skin.rootObject = obj;
