@@ -152,11 +152,11 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
                 // Inactive children are included so that the renderer order stays the same whether
                 // or not parts of the model are currently disabled.
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -164,7 +164,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYMG82_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     // Index 0 is taken as the body's first stock skin and used as the base. The
@@ -236,9 +236,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -246,7 +246,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYMONSOONMG82_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     // Stock skin 1 is the base for the variant skins, in contrast to index 0 for the
@@ -308,9 +308,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -318,7 +318,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYWALKERG11_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -376,9 +376,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -386,7 +386,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYWALKERMONSOONG11_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -444,9 +444,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -454,7 +454,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYMG36_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -512,9 +512,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -522,7 +522,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYMONSOONMG36_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -580,9 +580,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -590,7 +590,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYWALKERPDW57_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -648,9 +648,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -658,7 +658,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_FEMENGISENTRYWALKERMONSOONPDW57_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -716,9 +716,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -726,7 +726,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_ENGIALTTURRETSSET1_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -792,9 +792,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -802,7 +802,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_ENGIALTTURRETSSET2_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -864,9 +864,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -874,7 +874,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_ENGIALTTURRETSMONSOONSET1_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
@@ -958,9 +958,9 @@ namespace Alternate_Engineer_Turrets
             {
                 GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(BodyName);
                 ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-                GameObject obj = component.modelTransform.gameObject;
-                ModelSkinController skinController = obj.GetComponent<ModelSkinController>();
-                Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>(true);
+                GameObject model = component.modelTransform.gameObject;
+                ModelSkinController skinController = model.GetComponent<ModelSkinController>();
+                Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                 SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
                 TryCatchThrow("Icon", delegate
                 {
@@ -968,7 +968,7 @@ namespace Alternate_Engineer_Turrets
                 });
                 skin.name = skinName;
                 skin.nameToken = "ALRIVIA_SKIN_ENGIALTTURRETSMONSOONSET2_NAME";
-                skin.rootObject = obj;
+                skin.rootObject = model;
                 TryCatchThrow("Base Skins", delegate
                 {
                     skin.baseSkins = new SkinDef[]
