@@ -217,14 +217,14 @@ namespace Alternate_Engineer_Turrets
                 // the catalog would otherwise keep the old array without the new skin.
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                 // The inner exception holds the real cause, because TryCatchThrow puts only the
                 // field label in Message. When the failure happens outside a TryCatchThrow block,
                 // InnerException may be null.
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -292,11 +292,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -360,11 +360,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -428,11 +428,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -496,11 +496,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -564,11 +564,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -632,11 +632,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -700,11 +700,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -776,11 +776,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -848,11 +848,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -942,11 +942,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
@@ -1032,11 +1032,11 @@ namespace Alternate_Engineer_Turrets
                 skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + BodyName + "\"");
-                InstanceLogger.LogWarning("Field causing issue: " + ex2.Message);
-                InstanceLogger.LogError(ex2.InnerException);
+                InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
+                InstanceLogger.LogError(ex.InnerException);
             }
         }
 
